@@ -85,6 +85,12 @@ public class gameConfigs : MonoBehaviour
 		gameConfigs.mee=this;
 	}
 
+	void Start ()
+	{
+		textAsset = Resources.Load ("config") as TextAsset;
+		StartCoroutine (loadBackupUrl ());
+	}
+
 	/// <summary>
 	/// load configuration from backup URL
 	/// </summary>
@@ -99,6 +105,9 @@ public class gameConfigs : MonoBehaviour
 			Debug.Log("Unity XMl Backup ERROR22: " + www.error);
 			forlocalXML();
 		}
+	}
+	void myreferrer(string referrer){
+		myReferrer=referrer;
 	}
 	// load next screen for-forfully
 	void loadNextSceneForceFully(){
@@ -282,6 +291,7 @@ public class gameConfigs : MonoBehaviour
 		// The "st" attribute is required, and a missing one throws before any other gamedata value
 		// is read.
 		string[] tmpST=myXMLDATA.Attributes.GetNamedItem ("st").Value.Split('_');
+		checkpages(tmpST[0], ACTION_Promo);
 
 		try {
 			if(myXMLDATA.Attributes.GetNamedItem ("adtoaddelay")!=null){
@@ -302,7 +312,7 @@ public class gameConfigs : MonoBehaviour
 		}
 
 		if (!needMenuAd) {
-			this.Invoke("loadmenusomedelay",2f);
+			this.Invoke("loadNextSceneForceFully",2f);
 		}
 
 		// This runs before the gamedata reads below, so a failure in the more-games or popup setup
