@@ -1,6 +1,7 @@
 // A plain stand-in for the Unity engine: only the members that the game's scripts and the start call.
 // The host runs the frames with EngineHost.RunFrame.
 using System;
+using System.Buffers.Binary;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -279,8 +280,8 @@ namespace UnityEngine
 			get {
 				bool png = bytes.Length >= 24 && bytes[1] == 'P' && bytes[2] == 'N' && bytes[3] == 'G';
 				return new Texture2D {
-					width = png ? bytes[16] << 24 | bytes[17] << 16 | bytes[18] << 8 | bytes[19] : 0,
-					height = png ? bytes[20] << 24 | bytes[21] << 16 | bytes[22] << 8 | bytes[23] : 0
+					width = png ? BinaryPrimitives.ReadInt32BigEndian (bytes.AsSpan (16)) : 0,
+					height = png ? BinaryPrimitives.ReadInt32BigEndian (bytes.AsSpan (20)) : 0
 				};
 			}
 		}
