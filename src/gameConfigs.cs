@@ -144,12 +144,11 @@ public class gameConfigs : MonoBehaviour
 		{
 			loadActions(MENUfs);
 			
-			string garred="none";
 			// This calls into Android Java classes, so the menu page branch can only succeed on an
 			// Android device.
-			AndroidJavaClass adsettingsClass = new AndroidJavaClass("com.example.passmsg.MainActivity"); 
-			garred = adsettingsClass.CallStatic<string>("getReferrernow");
-			this.gameObject.SendMessage("myreferrer",garred);
+			AndroidJavaClass mainActivityClass = new AndroidJavaClass("com.example.passmsg.MainActivity"); 
+			string referrer = mainActivityClass.CallStatic<string>("getReferrernow");
+			this.gameObject.SendMessage("myreferrer",referrer);
 			
 			this.gameObject.SendMessage("onMenuPageAdEvent");
 		}
