@@ -127,20 +127,20 @@ public class gameConfigs : MonoBehaviour
 	/// <summary>
 	/// Run actions configured in config.xml for each pages
 	/// </summary>
-	/// <param name="actionn">Actionn.</param>
+	/// <param name="page">Page.</param>
 	/// <param name="levelNumber">Level number.</param>
-	/// <param name="themNumber">Them number.</param>
-	public void runActions(string actionn,int levelNumber=0,int themNumber=0)
+	/// <param name="themeNumber">Theme number.</param>
+	public void runActions(string page,int levelNumber=0,int themeNumber=0)
 	{
 		currentLevelNumberU5=levelNumber;
-		currentLevelThemeNoU5=themNumber;
+		currentLevelThemeNoU5=themeNumber;
 		// The level and theme numbers are stored before this check, so they update even when page
 		// actions are skipped.
 		if (!ForMobile)
 			return;
 		
 		
-		if(actionn==MENU_page)
+		if(page==MENU_page)
 		{
 			loadActions(MENUfs);
 			
@@ -152,7 +152,7 @@ public class gameConfigs : MonoBehaviour
 			
 			this.gameObject.SendMessage("onMenuPageAdEvent");
 		}
-		else if(actionn==INGAME_page)
+		else if(page==INGAME_page)
 		{
 			loadActions(INGAMEfs);
 			print("prirovex in Inmgame_________________");
@@ -160,21 +160,21 @@ public class gameConfigs : MonoBehaviour
 			GameConfigs2015.myUniquefun();
 			GameConfigs2015.myAllUsersfun();
 		}
-		else if(actionn==LEVELCOMPLETE_page)
+		else if(page==LEVELCOMPLETE_page)
 		{
 			loadActions(LEVELCOMPLETEfs);
 			print("prirovex in LEVELCOMPLETE_page_____________________");
 			gameObject.SendMessage("onLevelCompletePageAdEvent");
 			GameConfigs2015.myLCsfun();
 		}
-		else if(actionn==LEVELFAIL_page)
+		else if(page==LEVELFAIL_page)
 		{
 			loadActions(LEVELFAILfs);
 			print("prirovex in LEVELFAIL_page__________________");
 			gameObject.SendMessage("onLevelCompletePageAdEvent");
 			GameConfigs2015.myLFsfun();
 		}
-		else if(actionn==OTHER_page)
+		else if(page==OTHER_page)
 		{
 			loadActions(OTHERSfs);
 			print("prirovex in OTHERS_page__________________");
