@@ -66,7 +66,7 @@ public class gameConfigs : MonoBehaviour
 	float adshowenAt=-90;
 	int requestAt=75;
 
-	string actionn=string.Empty;
+	string currentAction=string.Empty;
 	int nextRotAdIs=1;
 
 	public GameObject AsyncLoaderObj;
@@ -193,8 +193,8 @@ public class gameConfigs : MonoBehaviour
 		// checkpages while that loop is running.
 		for(k=0;k<allActions.Count;k++)
 		{
-			actionn=allActions[k];
-			Debug.Log("Balutm unity Run Action****************"+actionn);
+			currentAction=allActions[k];
+			Debug.Log("Balutm unity Run Action****************"+currentAction);
 		}
 	}
 	/// <summary>
@@ -216,31 +216,31 @@ public class gameConfigs : MonoBehaviour
 	/// <summary>
 	/// This method is used to check particular pages contains action or not if action is available for any page add that action tag type
 	/// </summary>
-	/// <param name="keyys">Keyys.</param>
-	/// <param name="actionn">Actionn.</param>
-	void checkpages(string keyys, string actionn)
+	/// <param name="pageKeys">Page keys.</param>
+	/// <param name="action">Action.</param>
+	void checkpages(string pageKeys, string action)
 	{
 		// Each character of the key string routes the action to one page list: '1' menu, '2'
 		// ingame, '3' level complete, '4' level fail, '5' others, and 'r' turns on rotation. Other
 		// characters are ignored, and a repeated digit adds the action twice.
-		for(k=0;k<keyys.Length;k++)
+		for(k=0;k<pageKeys.Length;k++)
 		{
-			if(keyys[k]=='1'){
-				MENUfs.Add(actionn);
+			if(pageKeys[k]=='1'){
+				MENUfs.Add(action);
 			}
-			else if(keyys[k]=='2'){
-				INGAMEfs.Add(actionn);
+			else if(pageKeys[k]=='2'){
+				INGAMEfs.Add(action);
 			}
-			else if(keyys[k]=='3'){
-				LEVELCOMPLETEfs.Add(actionn);
+			else if(pageKeys[k]=='3'){
+				LEVELCOMPLETEfs.Add(action);
 			}
-			else if(keyys[k]=='4'){
-				LEVELFAILfs.Add(actionn);
+			else if(pageKeys[k]=='4'){
+				LEVELFAILfs.Add(action);
 			}
-			else if(keyys[k]=='5'){
-				OTHERSfs.Add(actionn);
+			else if(pageKeys[k]=='5'){
+				OTHERSfs.Add(action);
 			}
-			else if(keyys[k]=='r'){
+			else if(pageKeys[k]=='r'){
 				needAdRotation=true;
 			}
 		}
