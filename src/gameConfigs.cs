@@ -265,22 +265,22 @@ public class gameConfigs : MonoBehaviour
 			xmlparseNSetData (textAsset.text);
 		}
 	}
-	void xmlparseNSetData(string wwwtext ){
+	void xmlparseNSetData(string xmlText ){
 		xmlDoc = new XmlDocument();
 		// With the resolver cleared, external entities and DTDs in the downloaded xml are not
 		// fetched.
 		xmlDoc.XmlResolver = null;
-		xmlDoc.LoadXml (wwwtext);
+		xmlDoc.LoadXml (xmlText);
 
 		// The first gameconfigs/mpad and gameconfigs/gamedata nodes must exist, and mpad needs a
 		// "need" attribute; a missing node or attribute throws here, and later settings are left
 		// unapplied.
-		XmlNode myXmlPromotionUrl = xmlDoc.SelectNodes ("gameconfigs/mpad")[0];
+		XmlNode menuAdNode = xmlDoc.SelectNodes ("gameconfigs/mpad")[0];
 		// A testing build turns on the menu ad even when the xml says "need" is not "true", so
 		// "linkto" must then be present.
-		if(myXmlPromotionUrl.Attributes.GetNamedItem ("need").Value=="true" || testingBuild){
+		if(menuAdNode.Attributes.GetNamedItem ("need").Value=="true" || testingBuild){
 			needMenuAd = true;
-			menuAdClickLink=myXmlPromotionUrl.Attributes.GetNamedItem ("linkto").Value;
+			menuAdClickLink=menuAdNode.Attributes.GetNamedItem ("linkto").Value;
 			print("menu link to "+menuAdClickLink);
 		}
 		/*
@@ -372,10 +372,10 @@ public class gameConfigs : MonoBehaviour
 		if(rateNode.Attributes.GetNamedItem("rateTittle")!=null && rateNode.Attributes.GetNamedItem("rateTittle").Value.Length> 1 ){
 		}
 
-		XmlNode myrateNode = mee.xmlDoc.SelectNodes ("gameconfigs/unlockallbikes")[0];
-		if(myrateNode.Attributes.GetNamedItem("unlockAllBikeText")!=null && myrateNode.Attributes.GetNamedItem("unlockAllBikeText").Value.Length>1){
+		XmlNode unlockAllBikesNode = mee.xmlDoc.SelectNodes ("gameconfigs/unlockallbikes")[0];
+		if(unlockAllBikesNode.Attributes.GetNamedItem("unlockAllBikeText")!=null && unlockAllBikesNode.Attributes.GetNamedItem("unlockAllBikeText").Value.Length>1){
 		}
-		if(myrateNode.Attributes.GetNamedItem("unlockAllBikeID")!=null && myrateNode.Attributes.GetNamedItem("unlockAllBikeID").Value.Length>1){
+		if(unlockAllBikesNode.Attributes.GetNamedItem("unlockAllBikeID")!=null && unlockAllBikesNode.Attributes.GetNamedItem("unlockAllBikeID").Value.Length>1){
 		}
 
 
