@@ -366,8 +366,7 @@ public class gameConfigs : MonoBehaviour
 		// Values of one character are ignored because of the length check, so "5" keeps the
 		// default 1000 coins while "50" sets 50.
 		if(rateNode.Attributes.GetNamedItem("ratecoins")!=null && rateNode.Attributes.GetNamedItem("ratecoins").Value.Length> 1 ){
-			string tmp=rateNode.Attributes.GetNamedItem("ratecoins").Value;
-			RateCoins=int.Parse(tmp);
+			RateCoins=int.Parse(rateNode.Attributes.GetNamedItem("ratecoins").Value);
 		}
 		if(rateNode.Attributes.GetNamedItem("rateTittle")!=null && rateNode.Attributes.GetNamedItem("rateTittle").Value.Length> 1 ){
 		}
