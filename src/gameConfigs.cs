@@ -114,7 +114,7 @@ public class gameConfigs : MonoBehaviour
 		SceneManager.LoadSceneAsync("MainMenu");
 	}
 
-	void  forRateCheck(){
+	void  checkBackKey(){
 		if (Input.GetKeyDown (KeyCode.Escape)) {
 			newExitObjectU5.GetComponent<ExitPageImage>().Show();
 			return;
@@ -391,7 +391,7 @@ public class gameConfigs : MonoBehaviour
 
 	void Update ()
 	{	
-		forRateCheck ();
+		checkBackKey ();
 	}
 	
 }
