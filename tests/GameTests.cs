@@ -99,7 +99,7 @@ public class GameTests
 		Assert.Equal ("L", gameConfigs.menuAdClickLink);
 		Assert.Equal ("false", PlayerPrefs.GetString (gameConfigs.NoAdsDone));
 		Assert.Equal ("true", PlayerPrefs.GetString ("rated"));
-		Assert.Equal (new[] { gameConfigs.ACTION_Promo }, gameConfigs.INGAMEfs);
+		Assert.Equal (new[] { "Actionpromo" }, gameConfigs.INGAMEfs);
 		Assert.Equal (250, configs.RateCoins);
 		Assert.Equal (123, gameConfigs.countToFetchTopLevels);
 		Assert.Equal ("V", gameConfigs.TutorialVideo);
@@ -142,7 +142,7 @@ public class GameTests
 
 		configs.runActions (gameConfigs.MENU_page);
 		string menu = TakeLog ();
-		Assert.Contains ("Run Action****************" + gameConfigs.ACTION_Promo, menu);
+		Assert.Contains ("Run Action****************Actionpromo", menu);
 		Assert.Contains ("Ad event: onMenuPageAdEvent", menu);
 		Assert.Equal ("utm_source=test", gameConfigs.myReferrer);
 
@@ -156,7 +156,7 @@ public class GameTests
 
 		configs.runActions (gameConfigs.LEVELCOMPLETE_page);
 		string complete = TakeLog ();
-		Assert.Contains ("Run Action****************" + gameConfigs.ACTION_Promo, complete);
+		Assert.Contains ("Run Action****************Actionpromo", complete);
 		Assert.Contains ("Ad event: onLevelCompletePageAdEvent", complete);
 		Assert.Equal (1, PlayerPrefs.GetInt ("levelCompletes"));
 
